@@ -1,8 +1,6 @@
 using UnityEngine;
 using TJ;
-using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
-using MiniJSON;
 using TJ.DevKit;
 
 public class PlayerCtrl : MonoBehaviour, IPointerDownHandler, IPointerUpHandler

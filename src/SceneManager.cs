@@ -1,0 +1,41 @@
+using UnityEngine;
+
+public class SceneManager : MonoBehaviour
+{
+    public static SceneManager instance;
+
+    public enum SceneName
+    {
+        Title,
+        Game,
+        Finish,
+        Rate,
+        Shop,
+    }
+
+    /// <summary>One screen per SceneName, in its order.</summary>
+    public SceneCtrl[] scenes;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    /// <summary>Shows that screen alone.</summary>
+    public void ChangeTo(SceneName name)
+    {
+        for (int i = 0; i < scenes.Length; i++)
+            scenes[i].gameObject.SetActive(i == (int)name);
+    }
+
+    /// <summary>Shows it over the others.</summary>
+    public void OpenScene(SceneName name)
+    {
+        scenes[(int)name].gameObject.SetActive(true);
+    }
+
+    public void CloseScene(SceneName name)
+    {
+        scenes[(int)name].gameObject.SetActive(false);
+    }
+}

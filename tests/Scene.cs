@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// The game keeps static state: tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Boots the scene on fresh PlayerPrefs and runs frames, as the host does.</summary>
+public static class Scene
+{
+    /// <summary>before runs on the new PlayerPrefs, before Boot: what earlier sessions saved.</summary>
+    public static void Boot(string channel = "", Action before = null)
+    {
+        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.GetTempFileName());
+        Environment.SetEnvironmentVariable("TJ_CHANNEL", channel);
+        TJCfg.adOpen = true;
+        before?.Invoke();
+        global::Boot.Start();
+        Wait(0.2f);
+    }
+
+    public static void Wait(float seconds)
+    {
+        for (float t = 0; t < seconds; t += 1 / 30f)
+            Engine.Step(1 / 30f);
+    }
+
+    public static T Find<T>() where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>What Debug printed while the action ran.</summary>
+    public static string Output(Action action)
+    {
+        var old = Console.Out;
+        var text = new StringWriter();
+        Console.SetOut(text);
+        try { action(); } finally { Console.SetOut(old); }
+        return text.ToString();
+    }
+}
