@@ -34,7 +34,7 @@ public static class Boot
         gameCtrl.PrefNode.AddComponent<Renderer>();
         gameCtrl.PrefNode.AddComponent<Collider>().radius = 0.15f;
         gameCtrl.MapPrefab = Child(prefabs.transform, "Map");
-        foreach (var pos in new[] { new Vector3(0, 0, -8), new Vector3(7, 0, 3), new Vector3(-7, 0, 3), new Vector3(0, 0, 9) })
+        foreach (var pos in new[] { new Vector3(0, 0, -8), new Vector3(7, 0, 2), new Vector3(7, 0, 6), new Vector3(-7, 0, 3), new Vector3(0, 0, 9) })
         {
             var building = Child(gameCtrl.MapPrefab.transform, "Building");
             building.layer = 8;
@@ -87,7 +87,9 @@ public static class Boot
         var rap = Child(human.transform, "RapHelper");
         rap.transform.localPosition = new Vector3(0, 0, -2);
         rap.AddComponent<RapHelper>()._color = new Color(1, 1, 1, 0.3f);
-        rap.AddComponent<Collider>().isTrigger = true;
+        var rapCollider = rap.AddComponent<Collider>();
+        rapCollider.isTrigger = true;
+        rapCollider.radius = 1;
 
         var touch = Child(game.transform, "TouchPanel").AddComponent<PlayerCtrl>();
         touch.Target = human.PlayerRig;
@@ -118,7 +120,7 @@ public static class Boot
         p.mName = Child(body.transform, "Name").AddComponent<Text>();
         p.ListNPC = new List<NPC>();
         float angle = id * 2 * 3.14159f / Opponents;
-        p.norStartPos = id == 0 ? Vector3.zero : new Vector3(Mathf.Cos(angle), 0, Mathf.Sin(angle)) * 6;
+        p.norStartPos = id == 0 ? new Vector3(0, 0, -1) : new Vector3(Mathf.Cos(angle), 0, Mathf.Sin(angle)) * 6;
         p.shootStartPos = p.norStartPos * 1.2f;
         body.transform.position = p.norStartPos;
         return p;

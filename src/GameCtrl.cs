@@ -81,7 +81,14 @@ public class GameCtrl : MonoBehaviour
 
         MapObj = Instantiate(MapPrefab, Vector3.zero, Quaternion.identity, NPCParentTran[0].parent);
         for (int i = 0; i < FreeNPCCount; i++)
-            Instantiate(PrefNode, new Vector3(Random.Range(-MapSize, MapSize), 0, Random.Range(-MapSize, MapSize)), Quaternion.identity, NPCParentTran[0]);
+        {
+            var pos = new Vector3(Random.Range(-MapSize, MapSize), 0, Random.Range(-MapSize, MapSize));
+            // None on a player's start: a crowd starts with the followers that it is given.
+            if (ListPlayers.Any(p => Vector3.Distance(pos, GameMode == GameMode.normal ? p.norStartPos : p.shootStartPos) < 2))
+                i--;
+            else
+                Instantiate(PrefNode, pos, Quaternion.identity, NPCParentTran[0]);
+        }
 
         isStart = true;
         time = RoundTime;

@@ -71,7 +71,7 @@ public class Player : MonoBehaviour
                 Grow();
                 _score = 0;
             }
-            else if (Score < 0)
+            else if (value < 0)
             {
                 // At the minimum size the score is clamped to 0 and nothing shrinks.
                 if (Size < 1.5f)
@@ -410,6 +410,7 @@ public class Player : MonoBehaviour
                 AddChild();
             }
         }
+        InvokeRepeating("ScenedRepeat", 1, 1);
     }
     /// <summary>
     /// 如果有队伍 则不会得到大小改变，产生等级将死效果
@@ -477,7 +478,7 @@ public class Player : MonoBehaviour
             else
             {
                 var player = other.transform.GetComponent<Player>();
-                if (player != null)
+                if (player != null && player.isAlive)
                 {
                     if (Size - player.Size > 0.3f && player.ListNPC.Count == 0)
                     {

@@ -40,13 +40,13 @@ public class RapHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// Any layer-8 exit restores the one tracked object, even if a different object left.
+    /// Restores the tracked object when it is the one that leaves.
     /// </summary>
     void OnTriggerExit(Collider other)
     {
         if (other.gameObject.layer != 8) return;
 
-        if (alpgo != null)
+        if (alpgo == other.gameObject)
         {
             alpgo.GetComponent<Renderer>().material.shader = Shader.Find("Legacy Shaders/Diffuse");
             lasetShader = null;

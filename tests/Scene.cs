@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 // The game keeps static state: tests run one at a time.
@@ -23,6 +24,17 @@ public static class Scene
     {
         for (float t = 0; t < seconds; t += 1 / 30f)
             Engine.Step(1 / 30f);
+    }
+
+    public static TitleScene Title { get { return Find<TitleScene>(); } }
+    public static Player Human { get { return GameCtrl.ListPlayers[0]; } }
+
+    /// <summary>Free NPCs that Boot's map holds, moved onto a player as if it had run into them.</summary>
+    public static void Feed(Player player, int count)
+    {
+        foreach (var npc in UnityEngine.Object.FindObjectsOfType<NPC>().Where(n => n.Master == null).Take(count))
+            npc.transform.position = player.transform.position;
+        Wait(0.1f);
     }
 
     public static T Find<T>() where T : UnityEngine.Object
