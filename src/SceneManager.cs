@@ -21,11 +21,13 @@ public class SceneManager : MonoBehaviour
         instance = this;
     }
 
-    /// <summary>Shows that screen alone.</summary>
+    /// <summary>Shows that screen alone: the others close first, so that it may open one over itself.</summary>
     public void ChangeTo(SceneName name)
     {
         for (int i = 0; i < scenes.Length; i++)
-            scenes[i].gameObject.SetActive(i == (int)name);
+            if (i != (int)name)
+                scenes[i].gameObject.SetActive(false);
+        OpenScene(name);
     }
 
     /// <summary>Shows it over the others.</summary>
