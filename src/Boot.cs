@@ -100,6 +100,9 @@ public static class Boot
         foreach (var arrow in game.ArrayArrow)
             arrow.AddComponent<Image>();
         Fill(game);
+        // Shown for a moment when they happen.
+        game.killInfo.gameObject.SetActive(false);
+        game.sizeUp.SetActive(false);
     }
 
     /// <summary>A root holding the player object; the human is 0, the opponents start around it.</summary>

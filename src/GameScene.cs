@@ -18,10 +18,7 @@ public class GameScene : SceneCtrl
 
     void OnEnable()
     {
-        TeachCG.DOKill();
         TeachCG.alpha = 1;
-        killInfo.gameObject.SetActive(false);
-        sizeUp.SetActive(false);
         GameCtrl.instance.StartRound();
     }
 
