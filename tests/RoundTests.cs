@@ -126,7 +126,11 @@ public class RoundTests
         Scene.Wait(0.1f);
         Assert.False(Scene.Human.isAlive);
         Assert.False(GameCtrl.isStart);
-        Assert.NotNull(Scene.Find<FinishScene>());
+        Scene.Wait(0.6f);
+        Scene.Find<FinishScene>().ChangeToTitle();
+        // The next round brings the switched-off player back.
+        Scene.Title.StartGame();
+        Assert.True(Scene.Human.isAlive && Scene.Human.gameObject.activeSelf);
     }
 
     [Fact]
