@@ -132,8 +132,8 @@ public class Player : MonoBehaviour
 
     #region AI专属
     private float OpponentAngle = 0f;//避免运行轨迹单一问题，直接随机（目前AI逻辑为：被撞后反弹以及奔跑中每帧都有几率偏移移动）
-    private bool checkingConner;
-    private Vector3 checkingdis;//检测是否走入角落
+    private bool checkingCorner;
+    private Vector3 checkingPos;//检测是否走入角落
 
     private bool needChangeDir;//切换方向，不然会出现往前跑一段距离后回头跑的感觉;
     private bool FreeSeek;//停止追赶或跑开，恢复随机方向运动。
@@ -189,18 +189,18 @@ public class Player : MonoBehaviour
             ListNPC[Random.Range(0, ListNPC.Count)].Jump();
     }
 
-    void CheckInConner()
+    void CheckInCorner()
     {
         // Only one 0.3 s check runs at a time. If the player moved less than 0.3 units in that
         // time it counts as stuck: it turns and wanders for 0.5 s.
-        if (checkingConner) return;
-        checkingdis = transform.position;
-        checkingConner = true;
+        if (checkingCorner) return;
+        checkingPos = transform.position;
+        checkingCorner = true;
         // The timer key includes the instance ID so every player gets its own timer.
-        TimerManager.AddDelayTimer(gameObject.GetInstanceID() + "CheckInConner", 0.3f, x =>
+        TimerManager.AddDelayTimer(gameObject.GetInstanceID() + "CheckInCorner", 0.3f, x =>
         {
-            checkingConner = false;
-            if (Vector3.Distance(checkingdis, gameObject.transform.position) < 0.3f)
+            checkingCorner = false;
+            if (Vector3.Distance(checkingPos, gameObject.transform.position) < 0.3f)
             {
 
                 needChangeDir = true;
@@ -221,7 +221,7 @@ public class Player : MonoBehaviour
         // Shoot mode has no absorbing, so AI never flees. Vector3.zero means "none found" here,
         // and callers compare against it.
         if (GameCtrl.instance.GameMode == GameMode.shoot) return Vector3.zero;
-        float _score = 0;
+        float maxScore = 0;
         Vector3 Dir = Vector3.zero;
         foreach (var item in GameCtrl.ListPlayers)
         {
@@ -232,8 +232,8 @@ public class Player : MonoBehaviour
             if (item.PlayerScore <= PlayerScore) continue; //仅规避大于自己级别但靠近自己的人  10是初始级别规避不合理 
             if (Vector3.Distance(item.transform.position, transform.position) >= 5) continue;
             // Among close bigger players (under 5 units) the one with the highest score wins.
-            if (_score >= item.PlayerScore) continue;
-            _score = item.PlayerScore;
+            if (maxScore >= item.PlayerScore) continue;
+            maxScore = item.PlayerScore;
             Dir = item.transform.position;
         }
         return Dir;
@@ -243,7 +243,6 @@ public class Player : MonoBehaviour
     Vector3 GetSmallerEnemyDir()
     {
         if (GameCtrl.instance.GameMode == GameMode.shoot) return Vector3.zero;
-        Vector3 Dir = Vector3.zero;
         foreach (var item in GameCtrl.ListPlayers)
         {
             if (item == this) continue;
@@ -255,14 +254,14 @@ public class Player : MonoBehaviour
             if (Vector3.Distance(item.transform.position, transform.position) >= 8) continue;
             return item.transform.position;
         }
-        return Dir;
+        return Vector3.zero;
     }
 
     void Update()
     {
         if (isOpponent && GameCtrl.isStart && transform.parent.gameObject.activeInHierarchy)
         {
-            CheckInConner();
+            CheckInCorner();
 
             if (needChangeDir)
             {
@@ -528,18 +527,16 @@ public class Player : MonoBehaviour
         {
             Size = cache;
         }).SetEase(Ease.InBack);
-        Collider _collider = GetComponent<Collider>();
         // The collider is off for 0.1 s after shrinking, so the trigger that caused it cannot fire
         // again straight away.
-        _collider.enabled = false;
+        GetComponent<Collider>().enabled = false;
         StartCoroutine(waitOpen());
     }
 
     IEnumerator waitOpen()
     {
         yield return new WaitForSeconds(0.1f);
-        Collider _collider = GetComponent<Collider>();
-        _collider.enabled = true;
+        GetComponent<Collider>().enabled = true;
     }
     /// <summary>
     /// 死亡
@@ -582,6 +579,4 @@ public class Player : MonoBehaviour
     public Color mColor;//当前颜色
 
     #endregion
-
-    private static TimerManager.TimerManagerHandler np;
 }
