@@ -18,12 +18,10 @@ public class FinishScene : SceneCtrl
     public Text addcoin;
 
     public GameObject adBtn;
-    private bool tempBool = false;
+    private bool justRewarded = false;
 
     public Slider expSlider;
     public Text expText;
-
-    private static System.Action nx;
 
 
     Dictionary<string, Sprite> titleDic = new Dictionary<string, Sprite>();
@@ -38,16 +36,16 @@ public class FinishScene : SceneCtrl
     void OnEnable()
     {
         // The guard lasts 1 s, so enabling twice in quick succession cannot grant rewards twice.
-        if (!tempBool)
+        if (!justRewarded)
         {
             coinUnit.SyncCoin();
             expSlider.value = (float)GameCtrl.instance.exp / GameCtrl.instance.GetTotleExp();
             expText.text = GameCtrl.instance.exp + "/" + GameCtrl.instance.GetTotleExp();
             level.text = "" + GameCtrl.instance.level;
-            tempBool = true;
-            TimerManager.AddDelayTimer("DelaytempBool", 1, x =>
+            justRewarded = true;
+            TimerManager.AddDelayTimer("DelayJustRewarded", 1, x =>
             {
-                tempBool = false;
+                justRewarded = false;
             });
 
 
@@ -119,16 +117,16 @@ public class FinishScene : SceneCtrl
                 }
                 else
                 {
-                    int count = 0;
+                    int aliveCount = 0;
                     foreach (var item in GameCtrl.ListPlayers)
                     {
                         if (item.isAlive)
                         {
-                            count++;
+                            aliveCount++;
                         }
                     }
                     // A player who died places behind everyone still alive: 2 alive means rank 3.
-                    _rank = count + 1;
+                    _rank = aliveCount + 1;
                     SetRank(_rank);
                     AudioManager.PlaySound(5);
                 }
@@ -222,8 +220,8 @@ public class FinishScene : SceneCtrl
 
     public void Addexp(int _exp)
     {
-        int oralexp = GameCtrl.instance.exp;
-        int totle = GameCtrl.instance.GetTotleExp();
+        int oldExp = GameCtrl.instance.exp;
+        int total = GameCtrl.instance.GetTotleExp();
         float speed = 0.1f;
         //是否升级
         bool isLevelUp = GameCtrl.instance.Addexp(_exp);
@@ -232,7 +230,7 @@ public class FinishScene : SceneCtrl
         {
             // On level-up the bar fills at the old total, resets, and then fills to the new
             // fraction. Duration is 0.1 s per experience point.
-            expSlider.DOValue(1, (totle - oralexp) * speed).OnComplete(() =>
+            expSlider.DOValue(1, (total - oldExp) * speed).OnComplete(() =>
             {
                 expSlider.value = 0;
                 float value = (float)GameCtrl.instance.exp / GameCtrl.instance.GetTotleExp();
@@ -244,7 +242,7 @@ public class FinishScene : SceneCtrl
                 level.text = "" + GameCtrl.instance.level;
             }).OnUpdate(() =>
             {
-                expText.text = (int)(totle * expSlider.value) + "/" + totle;
+                expText.text = (int)(total * expSlider.value) + "/" + total;
             });
         }
         else
@@ -253,7 +251,7 @@ public class FinishScene : SceneCtrl
 
             expSlider.DOValue(value, (int)(value * GameCtrl.instance.GetTotleExp()) * speed).OnUpdate(() =>
             {
-                expText.text = (int)(totle * expSlider.value) + "/" + totle;
+                expText.text = (int)(total * expSlider.value) + "/" + total;
             });
 
         }
