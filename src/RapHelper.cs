@@ -6,8 +6,8 @@ public class RapHelper : MonoBehaviour
     public Color _color;
 
     public Vector3 offset;
-    private GameObject alpgo;
-    private Shader lasetShader;
+    private GameObject transparentObj;
+    private Shader lastShader;
     // Use this for initialization
     void Start()
     {
@@ -25,17 +25,17 @@ public class RapHelper : MonoBehaviour
         // Only objects on layer 8 are made see-through. At most one object is transparent at a
         // time, and the previous one gets the diffuse shader back.
         if (other.gameObject.layer != 8) return;
-        if (alpgo != null && alpgo != other.gameObject)
+        if (transparentObj != null && transparentObj != other.gameObject)
         {
-            alpgo.GetComponent<Renderer>().material.shader = Shader.Find("Legacy Shaders/Diffuse");
-            lasetShader = null;
-            alpgo = null;
+            transparentObj.GetComponent<Renderer>().material.shader = Shader.Find("Legacy Shaders/Diffuse");
+            lastShader = null;
+            transparentObj = null;
         }
-        if (alpgo == null)
+        if (transparentObj == null)
         {
-            alpgo = other.gameObject;
-            alpgo.GetComponent<Renderer>().material.shader = Shader.Find("ApcShader/OcclusionTransparent");
-            alpgo.GetComponent<Renderer>().material.SetColor("_Color", _color);
+            transparentObj = other.gameObject;
+            transparentObj.GetComponent<Renderer>().material.shader = Shader.Find("ApcShader/OcclusionTransparent");
+            transparentObj.GetComponent<Renderer>().material.SetColor("_Color", _color);
         }
     }
 
@@ -46,11 +46,11 @@ public class RapHelper : MonoBehaviour
     {
         if (other.gameObject.layer != 8) return;
 
-        if (alpgo == other.gameObject)
+        if (transparentObj == other.gameObject)
         {
-            alpgo.GetComponent<Renderer>().material.shader = Shader.Find("Legacy Shaders/Diffuse");
-            lasetShader = null;
-            alpgo = null;
+            transparentObj.GetComponent<Renderer>().material.shader = Shader.Find("Legacy Shaders/Diffuse");
+            lastShader = null;
+            transparentObj = null;
         }
 
     }
