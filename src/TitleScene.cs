@@ -70,7 +70,7 @@ public class TitleScene : SceneCtrl
 
         if (TJApp.channel.Equals("oppo"))
         {
-            PlayerPrefs.SetInt("lastMode", 1);
+            PlayerPrefs.SetInt("lastMode", (int)GameMode.shoot);
         }
         
         // 检查购买
@@ -113,7 +113,7 @@ public class TitleScene : SceneCtrl
         }
 
         SelecteSkinState(false);
-        selectedGamemode = (GameMode)PlayerPrefs.GetInt("lastMode", 0);
+        selectedGamemode = (GameMode)PlayerPrefs.GetInt("lastMode", (int)GameMode.normal);
     }
 
     void OnDisable()
@@ -302,7 +302,7 @@ public class TitleScene : SceneCtrl
         }
         TJGsa.Event(gsaParam);
 
-        PlayerPrefs.SetInt("lastMode", 0);
+        PlayerPrefs.SetInt("lastMode", (int)GameMode.normal);
 
         GameCtrl.instance.GameMode = GameMode.normal;
         AudioManager.PlaySound(2, false);
@@ -315,7 +315,7 @@ public class TitleScene : SceneCtrl
     {
         if (GameCtrl.instance.level >= 3 || TJApp.channel.Equals("oppo"))
         {
-            PlayerPrefs.SetInt("lastMode", 1);
+            PlayerPrefs.SetInt("lastMode", (int)GameMode.shoot);
 
             TJGsa.Event(new TJGsa.Param() { id = "dscjms" });
 
@@ -409,7 +409,7 @@ public class TitleScene : SceneCtrl
                 {
                     GameCtrl.instance.GameMode = GameMode.shoot;
                     TJGsa.Event(new TJGsa.Param() { id = "dscjmsgg" });
-                    PlayerPrefs.SetInt("lastMode", 1);
+                    PlayerPrefs.SetInt("lastMode", (int)GameMode.shoot);
                     SceneManager.instance.ChangeTo(SceneManager.SceneName.Game);
                 }
             }
@@ -427,7 +427,7 @@ public class TitleScene : SceneCtrl
                 TJGsa.Event(gsaParam);
 
                 GameCtrl.instance.GameMode = GameMode.normal;
-                PlayerPrefs.SetInt("lastMode", 0);
+                PlayerPrefs.SetInt("lastMode", (int)GameMode.normal);
                 SceneManager.instance.ChangeTo(SceneManager.SceneName.Game);
             }
             else if (selectedGamemode == GameMode.happy)
@@ -443,7 +443,7 @@ public class TitleScene : SceneCtrl
                 }
                 TJGsa.Event(gsaParam);
 
-                PlayerPrefs.SetInt("lastMode", 2);
+                PlayerPrefs.SetInt("lastMode", (int)GameMode.happy);
 
                 this.Player.LifeCount++;
                 OpenKuaile();
@@ -1045,7 +1045,7 @@ public class TitleScene : SceneCtrl
 
     public void OpenKuaile()
     {
-        PlayerPrefs.SetInt("lastMode", 2); // 2 是快乐模式
+        PlayerPrefs.SetInt("lastMode", (int)GameMode.happy);
 
         GameCtrl.instance.GameMode = GameMode.happy;
         SceneManager.instance.CloseScene(SceneManager.SceneName.Title);
