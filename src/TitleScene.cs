@@ -137,7 +137,7 @@ public class TitleScene : SceneCtrl
 
         // 设置经验
         expSlider.value = GameCtrl.instance.exp / (float)GameCtrl.instance.GetTotleExp();
-        expText.text = GameCtrl.instance.exp + "/" + (float)GameCtrl.instance.GetTotleExp();
+        expText.text = GameCtrl.instance.exp + "/" + GameCtrl.instance.GetTotleExp();
         level.text = "" + GameCtrl.instance.level;
 
         adBtn.SetActive(false);
@@ -959,17 +959,16 @@ public class TitleScene : SceneCtrl
     public void Commit()
     {
         int value = 0;
-        string si = reedomInputField.text;
-        int a;
-        bool TipCheck = false;
-        if (si.Contains("AYJCS"))
+        string code = reedomInputField.text;
+        bool tipShown = false;
+        if (code.Contains("AYJCS"))
         {
             if (PlayerPrefs.HasKey("AYJCS"))
             {
                 Tip("同种类型的兑换码只能使用一次哦～");
-                TipCheck = true;
+                tipShown = true;
             }
-            else if (int.TryParse(si.Replace("AYJCS", string.Empty), out a))
+            else if (int.TryParse(code.Replace("AYJCS", string.Empty), out _))
             {
                 PlayerPrefs.SetInt("AYJCS", 1);
                 value = 50;
@@ -979,14 +978,14 @@ public class TitleScene : SceneCtrl
                 Tip("兑换码错误!!!");
             }
         }
-        if (si.Contains("BYJCS"))
+        if (code.Contains("BYJCS"))
         {
             if (PlayerPrefs.HasKey("BYJCS"))
             {
                 Tip("同种类型的兑换码只能使用一次哦～");
-                TipCheck = true;
+                tipShown = true;
             }
-            else if (int.TryParse(si.Replace("BYJCS", string.Empty), out a))
+            else if (int.TryParse(code.Replace("BYJCS", string.Empty), out _))
             {
                 PlayerPrefs.SetInt("BYJCS", 1);
                 value = 100;
@@ -996,14 +995,14 @@ public class TitleScene : SceneCtrl
                 Tip("兑换码错误!!!");
             }
         }
-        if (si.Contains("CYJCS"))
+        if (code.Contains("CYJCS"))
         {
             if (PlayerPrefs.HasKey("CYJCS"))
             {
                 Tip("同种类型的兑换码只能使用一次哦～");
-                TipCheck = true;
+                tipShown = true;
             }
-            else if (int.TryParse(si.Replace("CYJCS", string.Empty), out a))
+            else if (int.TryParse(code.Replace("CYJCS", string.Empty), out _))
             {
                 PlayerPrefs.SetInt("CYJCS", 1);
                 value = 150;
@@ -1019,7 +1018,7 @@ public class TitleScene : SceneCtrl
             coinUnit.AddCoin(value, Vector3.zero);
             CloseReedom();
         }
-        else if (!TipCheck)
+        else if (!tipShown)
         {
             Tip("兑换码错误!!!");
         }
