@@ -97,6 +97,12 @@ public class RoundTests
         Assert.Equal(1, GameCtrl.KillCount);
         Assert.Equal(Scene.Human.mName.text + " 击败了 " + victim.mName.text, GameScene.instance.killInfo.text);
         Assert.True(GameScene.instance.killInfo.gameObject.activeSelf);
+        // Running into it again while it shrinks away does not kill it twice.
+        Scene.Human.transform.position = new Vector3(-10, 0, -10);
+        Scene.Wait(0.1f);
+        Scene.Human.transform.position = victim.transform.position;
+        Scene.Wait(0.1f);
+        Assert.Equal(1, GameCtrl.KillCount);
 
         Player rival = GameCtrl.ListPlayers[1];
         // Held 5 units from the human: an opponent's followers hide beyond 8.
