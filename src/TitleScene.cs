@@ -39,9 +39,11 @@ public class TitleScene : SceneCtrl
     {
         PayBtn.SetActive(false);
         
-        if (System.DateTime.Now.Day != PlayerPrefs.GetInt("NewDay", 0))
+        // NewDay holds the day number since year 1, so the same day of another month counts too.
+        int today = (System.DateTime.Today - System.DateTime.MinValue).Days;
+        if (today != PlayerPrefs.GetInt("NewDay", 0))
         {
-            PlayerPrefs.SetInt("NewDay", System.DateTime.Now.Day);
+            PlayerPrefs.SetInt("NewDay", today);
 
             int c = PlayerPrefs.GetInt("LoginCount", 0);
             c++;
@@ -1166,6 +1168,8 @@ public class TitleScene : SceneCtrl
         if (string.IsNullOrEmpty(timeStr)) // 第一次点的时候
         {
             gift.SetActive(true);
+            gift.transform.DOKill();
+            gift.transform.localScale = Vector3.one;
             gift.transform.DOScale(1.2f, 0.5f).SetLoops(-1, LoopType.Yoyo);
         }
         else
@@ -1178,13 +1182,16 @@ public class TitleScene : SceneCtrl
             }
             else
             {
-                if (PlayerPrefs.GetInt("LastCircleIndex", -1) != -1)
+                int lastCircle = PlayerPrefs.GetInt("LastCircleIndex", -1);
+                if (lastCircle != -1)
                 {
-                    PlayerPrefs.SetInt("CircleIndex", 0);
-                    CircleSprite.GetComponent<CircelSkin>().SetCircle(0);
+                    PlayerPrefs.SetInt("CircleIndex", lastCircle);
+                    CircleSprite.GetComponent<CircelSkin>().SetCircle(lastCircle);
                     PlayerPrefs.SetInt("LastCircleIndex", -1);
                 }
                 gift.SetActive(true);
+                gift.transform.DOKill();
+                gift.transform.localScale = Vector3.one;
                 gift.transform.DOScale(1.2f, 0.5f).SetLoops(-1, LoopType.Yoyo);
             }
         }
